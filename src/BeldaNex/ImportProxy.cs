@@ -184,7 +184,7 @@ namespace BeldaNex
                 }
             }
             this.Proxys.Clear();
-            new Thread(delegate
+            new Thread(delegate ()
             {
                 foreach (KeyValuePair<string, string> current in proxyUrls)
                 {

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using DevComponents.DotNetBar;
 using ProxyModule;
 using Fiddler;
+using SpiderLibrary;
 using System.Runtime.CompilerServices;
 
 namespace BeldaNex
@@ -12,42 +13,42 @@ namespace BeldaNex
     {
         static MainForm()
         {
-            // Runs once before any static member is used, so tb is set before its first use.
+            // Runs once before any static member is used, so TheBubbleWater is set before its first use.
             InitializeSyncRoot();
         }
 
         internal static void InitializeSyncRoot()
         {
-            tb = new object();
+            TheBubbleWater = new object();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void abu()
         {
-            this.vy.Symbol = "\uf00c";
-            this.vy.Tooltip = "批量验证";
-            this.zl(true);
+            this.buttonItem1.Symbol = "\uf00c";
+            this.buttonItem1.Tooltip = "批量验证";
+            this.ModeProxyValidationButton(true);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void abv()
         {
-            this.vy.Symbol = "\uf00c";
-            this.vy.Tooltip = "批量验证";
-            this.zl(true);
+            this.buttonItem1.Symbol = "\uf00c";
+            this.buttonItem1.Tooltip = "批量验证";
+            this.ModeProxyValidationButton(true);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void abt()
         {
-            this.xv.PerformClick();
+            this.buttonX9.PerformClick();
         }
 
         /// <summary>
         /// 执行验证代理操作
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void abw(KeyValuePair<string, ProxyModel> i)
+        private void proxyIteration(KeyValuePair<string, ProxyModel> i)
         {
             ProxyModel _proxy = i.Value;
             // Only proxies still at the default status are checked; any proxy that already carries
@@ -55,7 +56,8 @@ namespace BeldaNex
             if (_proxy.valiStatus == default(ValidataStatus))
             {
                 _proxy = i.Value;
-                zn(_proxy);
+                _proxy.valiStatus = ValidataStatus.Validating;
+                FreshProxyStatus(_proxy);
                 // CONFIG.ValidateTimeOut is multiplied by 1000 before being passed to TryExecute,
                 // e.g. 5 becomes 5000.
                 if (!TryExecute(delegate ()
@@ -66,23 +68,23 @@ namespace BeldaNex
                     // When TryExecute returns false, the proxy is marked Reject.
                     _proxy.valiStatus = ValidataStatus.Reject;
                 }
-                zo(_proxy);
+                FreshProxyStatus(_proxy);
             }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void abx()
         {
-            this.vy.Symbol = "\uf00c";
-            this.vy.Tooltip = "批量验证";
-            this.zl(true);
+            this.buttonItem1.Symbol = "\uf00c";
+            this.buttonItem1.Tooltip = "批量验证";
+            this.ModeProxyValidationButton(true);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void abz()
         {
-            this.vk.Enabled = true;
-            this.vj.Enabled = true;
+            this.buttonX6.Enabled = true;
+            this.buttonX5.Enabled = true;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -107,5 +109,116 @@ namespace BeldaNex
         private delegate void delegateRefreshLVProxy(List<ProxyModel> proxies);
 
         private delegate void delegateSetLoginForm(bool isLogin);
+
+        /// <summary>
+        /// 是否已登录代理服务器
+        /// </summary>
+        private bool tn;
+
+        /// <summary>
+        /// 获取代理列表时提交的数据
+        /// </summary>
+        private string tt;
+
+        /// <summary>
+        /// 登录代理服务器
+        /// </summary>
+        private void abb(object sender, EventArgs e)
+        {
+            string user = this.textBoxX6.Text.Trim();
+            string pwd = this.textBoxX5.Text;
+            if (user == "" || pwd == "")
+            {
+                this.ShowMessage("请输入用户名和密码", true);
+                return;
+            }
+            new System.Threading.Thread(delegate ()
+            {
+                try
+                {
+                    Lv.Http.HttpProc http = new Lv.Http.HttpProc();
+                    http.Address = "http://api.proxyservice.example/user/login";
+                    http.Encoding = System.Text.Encoding.UTF8;
+                    http.TimeOut = 20;
+                    http.BinaryData = Lv.Crypt.Php_Encrypt_ToBytes(string.Format("userName={0}&userPwd={1}", user, Lv.Crypt.MD5(pwd, 16)), "YOUR_ENCRYPTION_KEY");
+                    http.ContentType = "application/x-www-form-urlencoded";
+                    http.Proc();
+                    if (http.StatusCode != 200)
+                    {
+                        this.ShowMessage("登录失败，错误码：" + http.StatusCode, true);
+                        return;
+                    }
+                    IPReturn ipreturn = LitJson.JsonMapper.ToObject<IPReturn>(System.Text.RegularExpressions.Regex.Unescape(Lv.Crypt.Php_Decrypt(http.RawHtml, "YOUR_ENCRYPTION_KEY")));
+                    if (ipreturn.Status != 200)
+                    {
+                        this.ShowMessage(ipreturn.Error, true);
+                        return;
+                    }
+                    this.tn = true;
+                    ProxyConfig.UserName = user;
+                    ProxyConfig.UserPwd = pwd;
+                    this.BeginInvoke(new delegateSetLoginForm(this.SetLoginForm), new object[] { true });
+                }
+                catch (Exception exception)
+                {
+                    this.ShowMessage("登录失败：" + exception.Message, true);
+                }
+            }).Start();
+        }
+
+        /// <summary>
+        /// 登录后保存账号并锁定登录输入框
+        /// </summary>
+        private void SetLoginForm(bool isLogin)
+        {
+            ProxyConfig.RemeberPwd = this.checkBoxX2.Checked;
+            ProxyConfig.AutoLogin = this.checkBoxX1.Checked;
+            this.SaveConfig();
+            this.textBoxX6.Enabled = this.textBoxX5.Enabled = this.checkBoxX2.Enabled = this.checkBoxX1.Enabled = this.buttonX10.Enabled = !isLogin;
+            this.ShowMessage("登录成功", false);
+        }
+
+        /// <summary>
+        /// 请求数达到后刷新代理列表
+        /// </summary>
+        private void RefreshProxyPort()
+        {
+            this.refreshPortCount = 0;
+            this.abt();
+        }
+
+        /// <summary>
+        /// 在代理服务器页显示消息
+        /// </summary>
+        private sealed class r
+        {
+            public MainForm acx;
+            public bool isError;
+            public string message;
+
+            public void acy()
+            {
+                this.acx.labelX27.ForeColor = this.isError ? System.Drawing.Color.Red : System.Drawing.Color.Black;
+                this.acx.labelX27.Text = (this.isError && this.message == "") ? "请先登录" : this.message;
+            }
+        }
+    }
+
+    public delegate void ExecuteMethod();
+
+    public class IPReturn
+    {
+        public int Status;
+        public string Error;
+        public List<IPInfo> IPlist;
+    }
+
+    public class IPInfo
+    {
+        public string Proxy_IP;
+        public string Proxy_Port;
+        public string Proxy_Type;
+        public string Proxy_User;
+        public string Proxy_Pwd;
     }
 }

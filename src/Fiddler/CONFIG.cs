@@ -514,6 +514,52 @@ namespace Fiddler
 			
 			doc.Save(proxyFile);
 		}
+		static string cacheFile = fileFolder + "pagecache.xml";
+		public static void LoadCacheConfig()
+		{
+			try
+			{
+				ProxyModule.PageCache.CacheList.Clear();
+				if (File.Exists(cacheFile))
+				{
+					XmlDocument doc = new XmlDocument();
+					doc.XmlResolver = null;
+					doc.Load(cacheFile);
+					foreach (XmlElement node in doc.DocumentElement.ChildNodes)
+					{
+						switch (node.Name)
+						{
+							case "UseCache": ProxyModule.PageCache.UseCache = node.InnerText == "1";break;
+							case "Cache":
+								ProxyModule.PageCache.CacheList.Add(new ProxyModule.PageCache(node.GetAttribute("UrlMust"), node.GetAttribute("ContentMust"), int.Parse(node.GetAttribute("CacheTime"))));
+								break;
+						}
+					}
+				}
+				foreach (ProxyModule.PageCache cache in ProxyModule.PageCache.CacheList)
+				{
+					Directory.CreateDirectory(BeldaNex.LsCommonPath.TempDir + Lv.Crypt.MD5(cache.UrlMust, 16));
+				}
+			}
+			catch {}
+		}
+		public static void SaveCacheConfig()
+		{
+			XmlDocument doc = new XmlDocument();
+			XmlElement con = doc.CreateElement("PageCache");
+			XmlElement item = doc.CreateElement("UseCache"); item.InnerText = ProxyModule.PageCache.UseCache?"1":"0";	con.AppendChild(item);
+			foreach (ProxyModule.PageCache cache in ProxyModule.PageCache.CacheList)
+			{
+				item = doc.CreateElement("Cache");
+				item.SetAttribute("UrlMust", cache.UrlMust);
+				item.SetAttribute("ContentMust", cache.ContentMust);
+				item.SetAttribute("CacheTime", cache.CacheTime.ToString());
+				con.AppendChild(item);
+				Directory.CreateDirectory(BeldaNex.LsCommonPath.TempDir + Lv.Crypt.MD5(cache.UrlMust, 16));
+			}
+			doc.AppendChild(con);
+			doc.Save(cacheFile);
+		}
 		#endregion
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void InitializeStructure()
