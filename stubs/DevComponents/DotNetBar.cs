@@ -58,6 +58,7 @@ namespace DevComponents.DotNetBar
         public string Symbol { get; set; }
         public float SymbolSize { get; set; }
         public Color TextColor { get => ForeColor; set => ForeColor = value; }
+        public new void PerformClick() => OnClick(EventArgs.Empty);
     }
 
     public class LabelX : Label
