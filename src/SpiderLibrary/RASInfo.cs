@@ -90,7 +90,7 @@ namespace SpiderLibrary
 		static void Log(string message)
 		{
 			if (LogAct != null)
-				LogAct(message);
+				LogAct(message + "\r\n");
 		}
 	}
 }

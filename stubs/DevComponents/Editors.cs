@@ -25,6 +25,6 @@ namespace DevComponents.Editors
         public bool ShowUpDown { get; set; }
         public int MinValue { get => (int)Minimum; set => Minimum = value; }
         public int MaxValue { get => (int)Maximum; set => Maximum = value; }
-        public new int Value { get => (int)base.Value; set => base.Value = Math.Max(Minimum, Math.Min(Maximum, value)); }
+        public new int Value { get { ValidateEditText(); return (int)base.Value; } set => base.Value = Math.Max(Minimum, Math.Min(Maximum, value)); }
     }
 }
