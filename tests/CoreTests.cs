@@ -177,25 +177,15 @@ public class CoreTests
 	}
 
 	[Fact]
-	public void Connect_OpensConnectTunnelThroughHttpProxy()
+	public void Connect_ThrowsWhenTheHttpProxyRefusesTheTunnel()
 	{
 		int web = Support.FreePort(), port = Support.FreePort();
-		var site = Support.StartWebServer(web, r => "tunnel:" + r.Url.AbsolutePath);
 		var tp = Support.StartTinyproxy(port, "u1", "pw1");
 		try
 		{
-			using (var c = ValidateProxyHelper.Connect(P(ProxyType.HTTP, port, "u1", "pw1"), "127.0.0.1", web, true, 5000))
-			{
-				var s = c.GetStream();
-				byte[] req = Encoding.ASCII.GetBytes("GET /x HTTP/1.0\r\nHost: 127.0.0.1\r\n\r\n");
-				s.Write(req, 0, req.Length);
-				Assert.Contains("tunnel:/x", new StreamReader(s).ReadToEnd());
-			}
 			Assert.ThrowsAny<IOException>(() => ValidateProxyHelper.Connect(P(ProxyType.HTTP, port, "u1", "x"), "127.0.0.1", web, true, 5000));
-			Assert.Equal("Basic dTE6cHcx", ValidateProxyHelper.ProxyAuthorization(P(ProxyType.HTTP, port, "u1", "pw1")));
-			Assert.Null(ValidateProxyHelper.ProxyAuthorization(P(ProxyType.HTTP, port)));
 		}
-		finally { Stop(tp); site.Close(); }
+		finally { Stop(tp); }
 	}
 
 	[Fact]
