@@ -224,8 +224,7 @@ public class CoreTests
 			mgr.AddTask(o =>
 			{
 				Interlocked.Increment(ref started);
-				first.Set();
-				try { Thread.Sleep(10000); } catch (ThreadAbortException) { Interlocked.Increment(ref aborted); }
+				try { first.Set(); Thread.Sleep(10000); } catch (ThreadAbortException) { Interlocked.Increment(ref aborted); }
 			}, i, null);
 		mgr.StartAll();
 		Assert.True(first.WaitOne(2000));
