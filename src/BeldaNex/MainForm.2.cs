@@ -136,19 +136,13 @@ namespace BeldaNex
             {
                 try
                 {
-                    Lv.Http.HttpProc http = new Lv.Http.HttpProc();
-                    http.Address = "http://api.proxyservice.example/user/login";
-                    http.Encoding = System.Text.Encoding.UTF8;
-                    http.TimeOut = 20;
-                    http.BinaryData = Lv.Crypt.Php_Encrypt_ToBytes(string.Format("userName={0}&userPwd={1}", user, Lv.Crypt.MD5(pwd, 16)), "YOUR_ENCRYPTION_KEY");
-                    http.ContentType = "application/x-www-form-urlencoded";
-                    http.Proc();
-                    if (http.StatusCode != 200)
+                    int statusCode;
+                    IPReturn ipreturn = this.PostService("http://api.proxyservice.example/user/login", string.Format("userName={0}&userPwd={1}", user, Lv.Crypt.MD5(pwd, 16)), out statusCode);
+                    if (statusCode != 200)
                     {
-                        this.ShowMessage("登录失败，错误码：" + http.StatusCode, true);
+                        this.ShowMessage("登录失败，错误码：" + statusCode, true);
                         return;
                     }
-                    IPReturn ipreturn = LitJson.JsonMapper.ToObject<IPReturn>(System.Text.RegularExpressions.Regex.Unescape(Lv.Crypt.Php_Decrypt(http.RawHtml, "YOUR_ENCRYPTION_KEY")));
                     if (ipreturn.Status != 200)
                     {
                         this.ShowMessage(ipreturn.Error, true);
@@ -164,6 +158,29 @@ namespace BeldaNex
                     this.ShowMessage("登录失败：" + exception.Message, true);
                 }
             }).Start();
+        }
+
+        /// <summary>
+        /// 向代理服务器提交加密数据，返回 200 时解析其应答
+        /// </summary>
+        private IPReturn PostService(string url, string data, out int statusCode)
+        {
+            Lv.Http.HttpProc http = new Lv.Http.HttpProc();
+
+            //PHP加密
+            http.Address = url;
+            http.Encoding = System.Text.Encoding.UTF8;
+            http.TimeOut = 20;
+            http.BinaryData = Lv.Crypt.Php_Encrypt_ToBytes(data, "YOUR_ENCRYPTION_KEY");
+            http.ContentType = "application/x-www-form-urlencoded";
+            http.Proc();
+            statusCode = http.StatusCode;
+            if (statusCode != 200)
+            {
+                return null;
+            }
+            string json = System.Text.RegularExpressions.Regex.Unescape(Lv.Crypt.Php_Decrypt(http.RawHtml, "YOUR_ENCRYPTION_KEY"));
+            return LitJson.JsonMapper.ToObject<IPReturn>(json);
         }
 
         /// <summary>

@@ -147,27 +147,18 @@ namespace BeldaNex
             error = "";
             //代理API
             string url = "http://api.proxyservice.example/ip/accept2";
-            Lv.Http.HttpProc http = new Lv.Http.HttpProc();
-
-            //PHP加密
-            http.Address = url;
-            http.Encoding = System.Text.Encoding.UTF8;
-            http.TimeOut = 20;
-            http.BinaryData = Lv.Crypt.Php_Encrypt_ToBytes(this.tt, "YOUR_ENCRYPTION_KEY");
-            http.ContentType = "application/x-www-form-urlencoded";
-            http.Proc();
+            int statusCode;
+            IPReturn ipreturn = this.PostService(url, this.tt, out statusCode);
             
             //加载IP列表
-            if (http.StatusCode != 200)
+            if (statusCode != 200)
             {
-                error = "数据获取错误，错误码：" + http.StatusCode;
+                error = "数据获取错误，错误码：" + statusCode;
                 return null;
             }
 
             //反序列化
             System.Collections.Generic.List<ProxyModule.ProxyModel> list = new System.Collections.Generic.List<ProxyModule.ProxyModel>();
-            string json = System.Text.RegularExpressions.Regex.Unescape(Lv.Crypt.Php_Decrypt(http.RawHtml, "YOUR_ENCRYPTION_KEY"));
-            IPReturn ipreturn = LitJson.JsonMapper.ToObject<IPReturn>(json);
 
             //判断返回状态
             if (ipreturn.Status != 200)
