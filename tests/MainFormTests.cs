@@ -194,6 +194,18 @@ public class MainFormTests : IDisposable
 		When(f => f.Text == "提示", f => { shown++; f.Close(); });
 		Assert.Equal("IP格式错误！", ProxyDialog("buttonItem34_Click", "1.2.3", 80));
 		Assert.Equal(1, shown);
+		using (var editor = new ProxyEditor(new ProxyModel(), ProxyAddEditType.ADD))
+		{
+			editor.EventEnterClick += () => { };
+			F<ComboBoxEx>(editor, "cbProxyType").SelectedIndex = 0;
+			F<IntegerInput>(editor, "iiPort").Value = 80;
+			foreach (string ip in new[] { "10.1.1.3", "1.2.3" })
+			{
+				F<TextBoxX>(editor, "ipAddress").Text = ip;
+				Call(editor, "BtnAddOrSave_Click", null, EventArgs.Empty);
+			}
+			Assert.False(editor.IsValid);
+		}
 		Assert.Equal(2, CONFIG.Proxys.Count);
 		Assert.Equal(2, Grid("dgvProxyInfo").Rows.Count);
 	}
@@ -313,8 +325,21 @@ public class MainFormTests : IDisposable
 	public void ImportMergesAfterTheDialogAndTheTimedTickFetchesSourcesAgain()
 	{
 		string page = "10.0.0.1:80\n10.0.0.2:81\n";
-		int site = Site(r => page);
+		int asked = 0;
+		int site = Site(r => { Thread.Sleep(300); Interlocked.Increment(ref asked); return page; });
 		CONFIG.SampleProxySite.Add("本地#||#http://127.0.0.1:" + site + "/#||#(?<ip>[\\d.]+):(?<port>\\d+)");
+		// closed while the page is fetched: the fetch ends quietly and nothing is merged
+		When(f => f is ImportProxy, f =>
+		{
+			F<DataGridView>(f, "dgvProxyUrls").Rows[0].Selected = true;
+			Call(f, "btnImport_Click", null, EventArgs.Empty);
+			f.Close();
+		});
+		Click("buttonItem93_Click");
+		Pump(() => asked == 1);
+		var after = Stopwatch.StartNew();
+		Pump(() => after.ElapsedMilliseconds > 1000);
+		Assert.Empty(CONFIG.Proxys);
 		var kept = new ProxyModel { IP = "10.0.0.1", Port = 80, valiStatus = ValidataStatus.Reject };
 		CONFIG.Proxys.Add("HTTP,10.0.0.1,80", kept);
 		When(f => f is ImportProxy, f =>

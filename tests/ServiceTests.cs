@@ -47,6 +47,7 @@ public class ServiceTests : IDisposable
 
 	public void Dispose()
 	{
+		Control.CheckForIllegalCrossThreadCalls = false;
 		form.Dispose();
 		FiddlerApplication.oProxy.Stop();
 		CONFIG.ListenPort = savedPort;
@@ -113,6 +114,8 @@ public class ServiceTests : IDisposable
 		ProxyConfig.Init();
 		Assert.Equal("alice", ProxyConfig.UserName);
 		Assert.True(ProxyConfig.RemeberPwd);
+		ProxyConfig.Save();
+		Assert.Contains("<UserPwd>" + Lv.Crypt.MD5("secret", 16) + "</UserPwd>", File.ReadAllText((string)typeof(ProxyConfig).GetField("configFile", Any).GetValue(null)));
 	}
 
 	[Fact]
@@ -133,6 +136,10 @@ public class ServiceTests : IDisposable
 		list = Fetch("batchCount=5&secretLevel=0", out error);
 		Assert.Equal("HTTP,HTTPS", string.Join(",", list.Select(p => p.Type)));
 
+		File.WriteAllText(listFile, "127.0.0.1:8x:HTTP:0\n");
+		Call("RefreshProxyList", null, EventArgs.Empty);
+		WaitFor(() => Get<Button>("buttonX9").Enabled && Get<Label>("labelX27").Text.StartsWith("数据获取错误："), "the malformed port reported");
+
 		WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + Support.FreePort());
 		Assert.Null(Fetch("batchCount=5", out error));
 		Assert.Equal("数据获取错误，错误码：0", error);
@@ -141,6 +148,7 @@ public class ServiceTests : IDisposable
 	[Fact]
 	public void RefreshByCount_FetchesTheListAgainAfterCountTimesPoolSizeRequests()
 	{
+		Control.CheckForIllegalCrossThreadCalls = true;
 		Login("secret", "登录成功");
 		Get<RadioButton>("radioButton1").Checked = true;
 		form.numChgProxyCount.Value = 2;

@@ -128,6 +128,7 @@ namespace BeldaNex
                 }
             }
             this.cbAutoRefresh.Checked = CONFIG.AutoRefresh;
+            this.numInterval.Enabled = this.cbAutoRefresh.Checked;
             // The designer limits numInterval to 1-300; the label shows the unit as minutes.
             this.numInterval.Value = CONFIG.RefreshInterval;
         }
@@ -153,6 +154,7 @@ namespace BeldaNex
                 });
                 this.dgvProxyUrls.Rows.Add(dataGridViewRow);
             }
+            addProxyUrl.Dispose();
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void btnDel_Click(object sender, EventArgs e)
@@ -166,10 +168,11 @@ namespace BeldaNex
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void btnImport_Click(object sender, EventArgs e)
         {
-            // The spinner stays visible and the button stays disabled until the Invoke callback
-            // runs, so a second import cannot start while the worker is busy.
+            // The spinner stays visible and both import buttons stay disabled until the Invoke
+            // callback runs, so a second import cannot start while the worker is busy.
             this.pictureBox1.Visible = true;
             this.btnImportFromWeb.Enabled = false;
+            this.btnImportFromFile.Enabled = false;
             Dictionary<string, string> proxyUrls = new Dictionary<string, string>();
             int count = this.dgvProxyUrls.Rows.Count;
             for (int i = 0; i < count; i++)
@@ -210,12 +213,20 @@ namespace BeldaNex
                 // The worker finishes on the UI thread through Invoke. Setting DialogResult closes
                 // the modal dialog, and that raises FormClosing, which saves the grid back to
                 // CONFIG.
-                base.Invoke(new MethodInvoker(delegate
+                try
                 {
-                    this.pictureBox1.Visible = false;
-                    this.btnImportFromWeb.Enabled = true;
-                    base.DialogResult = DialogResult.OK;
-                }));
+                    base.Invoke(new MethodInvoker(delegate
+                    {
+                        this.pictureBox1.Visible = false;
+                        this.btnImportFromWeb.Enabled = true;
+                        this.btnImportFromFile.Enabled = true;
+                        base.DialogResult = DialogResult.OK;
+                    }));
+                }
+                catch (InvalidOperationException)
+                {
+                    // The dialog was closed while the pages were fetched: nothing is left to update.
+                }
             }).Start();
         }
         /// <summary>
@@ -349,6 +360,7 @@ namespace BeldaNex
                 dataGridViewRow.Cells[1].Value = addProxyUrl.ProxyUrl;
                 dataGridViewRow.Cells[2].Value = addProxyUrl.strRegex;
             }
+            addProxyUrl.Dispose();
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void btnZhima_Click(object sender, EventArgs e)
@@ -373,6 +385,7 @@ namespace BeldaNex
                 });
                 this.dgvProxyUrls.Rows.Add(dataGridViewRow);
             }
+            addProxyUrl.Dispose();
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void Dispose(bool disposing)

@@ -102,7 +102,15 @@ namespace BeldaNex
             string error = string.Empty;
             
             //获取代理列表
-            System.Collections.Generic.List<ProxyModule.ProxyModel> list = this.GetProxyList(out error);
+            System.Collections.Generic.List<ProxyModule.ProxyModel> list = null;
+            try
+            {
+                list = this.GetProxyList(out error);
+            }
+            catch (System.Exception exception)
+            {
+                error = "数据获取错误：" + exception.Message;
+            }
             if (!string.IsNullOrEmpty(error))
             {
                 this.ShowMessage(error, true);
@@ -110,7 +118,10 @@ namespace BeldaNex
             
             //清除所有已获取的服务端代理
             Fiddler.CONFIG.RemoveProxys(ProxyModule.ProxyFrom.dorvavik);
-            this.VerifyProxies(list);
+            base.BeginInvoke(new MainForm.delegateRefreshLVProxy(this.VerifyProxies), new object[]
+            {
+                list
+            });
             
         }
 

@@ -130,8 +130,9 @@ namespace BeldaNex
 							ProxyConfig.UserName = xmlElement2.InnerText;
 							break;
 						case "UserPwd":
-							ProxyConfig.UserPwd = xmlElement2.InnerText;
-							if (ProxyConfig.UserPwd == Lv.Crypt.MD5("PLACEHOLDER_PASSWORD", 16))
+							// The file holds the hash: it is kept as it is, not hashed again.
+							ProxyConfig.userPwdHash = xmlElement2.InnerText;
+							if (ProxyConfig.userPwdHash == Lv.Crypt.MD5("PLACEHOLDER_PASSWORD", 16))
 							{
 								ProxyConfig.userPwd = "PLACEHOLDER_PASSWORD";
 							}

@@ -103,6 +103,7 @@ namespace BeldaNex
             // A bad address returns at once, before the completeness check runs.
             if (!CheckIP(proxyModel.IP))
             {
+                IsValid = false;
                 ErrorMessage = "IP格式错误！";
                 return false;
             }

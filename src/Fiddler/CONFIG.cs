@@ -323,9 +323,9 @@ namespace Fiddler
 			}
 			if(Proxys.Count<=0)
 				return null;
-			List<string> keys = new List<string>(Proxys.Keys);
 			lock(Proxys)
 			{
+				List<string> keys = new List<string>(Proxys.Keys);
 				if(IsOrderOrRandomGetProxys)
 				{
 					lastgetproxyindex= random.Next(keys.Count);
@@ -348,16 +348,19 @@ namespace Fiddler
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static void ReportProxyFailed(string key)
 		{
-			if(!Proxys.ContainsKey(key))
-				return;
-			if(FailedProxyDic.ContainsKey(key)==false)
+			lock(Proxys)
 			{
-				FailedProxyDic.Add(key,0);
-			}
-			if(++FailedProxyDic[key]>=AutoRejectCount)
-			{
-				Proxys[key].valiStatus = ProxyModule.ValidataStatus.Reject;
-				FailedProxyDic.Remove(key);
+				if(!Proxys.ContainsKey(key))
+					return;
+				if(FailedProxyDic.ContainsKey(key)==false)
+				{
+					FailedProxyDic.Add(key,0);
+				}
+				if(++FailedProxyDic[key]>=AutoRejectCount)
+				{
+					Proxys[key].valiStatus = ProxyModule.ValidataStatus.Reject;
+					FailedProxyDic.Remove(key);
+				}
 			}
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -382,12 +385,15 @@ namespace Fiddler
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static void RemoveProxys(ProxyModule.ProxyFrom model)
 		{
-			List<string> key2Del = new List<string>(Proxys.Keys);
-			for(int x =0;x < key2Del.Count;x++)
+			lock(Proxys)
 			{
-				if(Proxys[key2Del[x]].isLVProxy==model)
+				List<string> key2Del = new List<string>(Proxys.Keys);
+				for(int x =0;x < key2Del.Count;x++)
 				{
-					Proxys.Remove(key2Del[x]);
+					if(Proxys[key2Del[x]].isLVProxy==model)
+					{
+						Proxys.Remove(key2Del[x]);
+					}
 				}
 			}
 		}
@@ -472,7 +478,8 @@ namespace Fiddler
 		{
 		}
 		
-		[MethodImpl(MethodImplOptions.NoInlining)]
+		// Synchronized: threads that save at the same time would otherwise open proxy.xml together.
+		[MethodImpl(MethodImplOptions.NoInlining | MethodImplOptions.Synchronized)]
 		internal static void Save()
 		{
 			XmlDocument doc = new XmlDocument();
@@ -643,7 +650,7 @@ namespace Fiddler
 					ProgRoot = "C:";
 				    try{ProgRoot = Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);}
 				    // Rare case where environment variables may be relative.
-				    catch (Exception eX){FiddlerApplication.DoNotifyUser("Initialization Error","Failed to retrieve path to your My Documents folder.\nThis generally means you have a relative environment variable.\nDefaulting to C:\\\n\n"+eX.Message);}
+				    catch (Exception eX){FiddlerApplication.DoNotifyUser("Failed to retrieve path to your My Documents folder.\nThis generally means you have a relative environment variable.\nDefaulting to C:\\\n\n"+eX.Message,"Initialization Error");}
 					return ProgRoot;
 
 				case "SafeTemp":
@@ -714,7 +721,7 @@ namespace Fiddler
 			{
 				if (File.Exists(GetPath("PerUser-ISA-Config")))
 				{
-					string sCXG = File.OpenText(GetPath("PerUser-ISA-Config")).ReadToEnd();
+					string sCXG = File.ReadAllText(GetPath("PerUser-ISA-Config"));
 					if (sCXG.Contains("EnableWebProxyAutoConfig=1"))
 					{
 						WarnAboutConflicts();
@@ -725,7 +732,7 @@ namespace Fiddler
 				}
 				if (File.Exists(GetPath("PerMachine-ISA-Config")))
 				{
-					if (File.OpenText(GetPath("PerMachine-ISA-Config")).ReadToEnd().Contains("EnableWebProxyAutoConfig=1"))
+					if (File.ReadAllText(GetPath("PerMachine-ISA-Config")).Contains("EnableWebProxyAutoConfig=1"))
 					{
 						WarnAboutConflicts();
 					}
