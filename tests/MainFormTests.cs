@@ -50,8 +50,7 @@ public class MainFormTests : IDisposable
 	{
 		for (int i = cleanup.Count - 1; i >= 0; i--)
 			cleanup[i]();
-		FiddlerApplication.BeforeRequest -= (SessionStateHandler)Delegate.CreateDelegate(typeof(SessionStateHandler), form, typeof(MainForm).GetMethod("FiddlerApplication_BeforeRequest", Any));
-		FiddlerApplication.BeforeResponse -= (SessionStateHandler)Delegate.CreateDelegate(typeof(SessionStateHandler), form, typeof(MainForm).GetMethod("FiddlerApplication_BeforeResponse", Any));
+		Support.Unhook(form);
 		FiddlerApplication.oProxy.Stop();
 		form.Dispose();
 		RASInfo.LogAct = null;

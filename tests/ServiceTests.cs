@@ -48,6 +48,7 @@ public class ServiceTests : IDisposable
 	public void Dispose()
 	{
 		Control.CheckForIllegalCrossThreadCalls = false;
+		Support.Unhook(form);
 		form.Dispose();
 		FiddlerApplication.oProxy.Stop();
 		CONFIG.ListenPort = savedPort;
@@ -148,6 +149,7 @@ public class ServiceTests : IDisposable
 	[Fact]
 	public void RefreshByCount_FetchesTheListAgainAfterCountTimesPoolSizeRequests()
 	{
+		form.Show();
 		Control.CheckForIllegalCrossThreadCalls = true;
 		Login("secret", "登录成功");
 		Get<RadioButton>("radioButton1").Checked = true;

@@ -61,6 +61,13 @@ static class Support
 		return Run("microsocks", args, port);
 	}
 
+	/// <summary>Takes the engine handlers that a shown MainForm added off again.</summary>
+	public static void Unhook(BeldaNex.MainForm form)
+	{
+		foreach (string name in new[] { "BeforeRequest", "BeforeResponse" })
+			typeof(Fiddler.FiddlerApplication).GetEvent(name).RemoveEventHandler(null, Delegate.CreateDelegate(typeof(Fiddler.SessionStateHandler), form, "FiddlerApplication_" + name));
+	}
+
 	public static HttpListener StartWebServer(int port, Func<HttpListenerRequest, string> body)
 	{
 		var l = new HttpListener();
