@@ -283,6 +283,11 @@ public class MainFormTests : IDisposable
 		Assert.Equal(new object[] { "http://127.0.0.1/check", "期望", 7, true, 3, true, true, 2, "重拨" },
 			new object[] { CONFIG.ValidateProxyUrl, CONFIG.ValidateProxy2RetrunString, CONFIG.ValidateTimeOut, CONFIG.IsOrderOrRandomGetProxys, CONFIG.AutoRejectCount,
 				CONFIG.IsADSLReconnect, CONFIG.IsADSLReconnect_IntervalOrContainString, CONFIG.ReconnectIntervalMinute, CONFIG.ReconnectIfContainString });
+
+		// a validation worker saving while the window saves
+		Task worker = Task.Run(() => { for (int n = 0; n < 20; n++) CONFIG.Save(); });
+		for (int n = 0; n < 20; n++) CONFIG.Save();
+		worker.Wait();
 	}
 
 	[Fact]
