@@ -202,7 +202,7 @@ namespace BeldaNex
                             // Clear above. Entries from later pages that repeat an earlier one on
                             // type, IP, port, user and password are dropped. Domain is not
                             // compared, so the first occurrence's domain is the one kept.
-                            ProxyModule.ProxyModel proxyModel = this.Proxys.Find((ProxyModule.ProxyModel i) => i.Type == current2.Type && i.IP == current2.IP && i.Port == current2.Port && i.UserName == current2.UserName && i.PassWord == current2.PassWord);
+                            ProxyModule.ProxyModel proxyModel = this.Proxys.Find((ProxyModule.ProxyModel existing) => existing.Type == current2.Type && existing.IP == current2.IP && existing.Port == current2.Port && existing.UserName == current2.UserName && existing.PassWord == current2.PassWord);
                             if (proxyModel == null)
                             {
                                 this.Proxys.Add(current2);

@@ -48,14 +48,14 @@ namespace BeldaNex
         /// 执行验证代理操作
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void proxyIteration(KeyValuePair<string, ProxyModel> i)
+        private void proxyIteration(KeyValuePair<string, ProxyModel> item)
         {
-            ProxyModel _proxy = i.Value;
+            ProxyModel _proxy = item.Value;
             // Only proxies still at the default status are checked; any proxy that already carries
             // a result is skipped.
             if (_proxy.valiStatus == default(ValidataStatus))
             {
-                _proxy = i.Value;
+                _proxy = item.Value;
                 _proxy.valiStatus = ValidataStatus.Validating;
                 FreshProxyStatus(_proxy);
                 // CONFIG.ValidateTimeOut is multiplied by 1000 before being passed to TryExecute,
