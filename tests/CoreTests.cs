@@ -304,7 +304,7 @@ public class CoreTests
 			RASInfo.Dialer("宽带连接");
 			Assert.Equal("宽带连接", File.ReadAllText(Path.Combine(pbk, "rasdial.state")).Trim());
 			CONFIG.NetConnectName = "ADSL2";
-			RASInfo.ir();
+			RASInfo.Redial();
 			Assert.Equal("ADSL2", File.ReadAllText(Path.Combine(pbk, "rasdial.state")).Trim());
 			var ex = Assert.Throws<ConnectionException>(() => RASInfo.Dialer("nope"));
 			Assert.Contains("623", ex.Message);

@@ -86,13 +86,13 @@ public class ServiceTests : IDisposable
 	{
 		Get<TextBox>("textBoxX6").Text = "alice";
 		Get<TextBox>("textBoxX5").Text = pwd;
-		Call("abb", null, EventArgs.Empty);
+		Call("Login", null, EventArgs.Empty);
 		WaitFor(() => Get<Label>("labelX27").Text == expected, expected);
 	}
 
 	List<ProxyModel> Fetch(string post, out string error)
 	{
-		typeof(MainForm).GetField("tt", Any).SetValue(form, post);
+		typeof(MainForm).GetField("postData", Any).SetValue(form, post);
 		var args = new object[1];
 		var list = (List<ProxyModel>)Call("GetProxyList", args);
 		error = (string)args[0];
@@ -104,11 +104,11 @@ public class ServiceTests : IDisposable
 	{
 		Login("wrong", "用户名或密码错误");
 		Assert.Equal(System.Drawing.Color.Red, Get<Label>("labelX27").ForeColor);
-		Assert.False(Get<bool>("tn"));
+		Assert.False(Get<bool>("isLogin"));
 
 		Get<CheckBox>("checkBoxX2").Checked = true;
 		Login("secret", "登录成功");
-		Assert.True(Get<bool>("tn"));
+		Assert.True(Get<bool>("isLogin"));
 		Assert.False(Get<TextBox>("textBoxX6").Enabled);
 		ProxyConfig.UserName = "";
 		ProxyConfig.RemeberPwd = false;

@@ -13,17 +13,17 @@ namespace BeldaNex
     {
         static MainForm()
         {
-            // Runs once before any static member is used, so TheBubbleWater is set before its first use.
+            // Runs once before any static member is used, so SyncRoot is set before its first use.
             InitializeSyncRoot();
         }
 
         internal static void InitializeSyncRoot()
         {
-            TheBubbleWater = new object();
+            SyncRoot = new object();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void abu()
+        private void ResetValidateButton()
         {
             this.buttonItem1.Symbol = "\uf00c";
             this.buttonItem1.Tooltip = "批量验证";
@@ -39,7 +39,7 @@ namespace BeldaNex
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void abt()
+        private void ClickRefreshList()
         {
             this.buttonX9.PerformClick();
         }
@@ -81,18 +81,18 @@ namespace BeldaNex
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void abz()
+        private void EnableDialButtons()
         {
             this.buttonX6.Enabled = true;
             this.buttonX5.Enabled = true;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void aby()
+        private void DoWork_Redial()
         {
             try
             {
-                RASInfo.ir();
+                RASInfo.Redial();
             }
             catch (Exception exception)
             {
@@ -101,8 +101,8 @@ namespace BeldaNex
             finally
             {
                 // In finally so the dial buttons are re-enabled whether the redial succeeds or
-                // throws; Invoke runs abz on the UI thread.
-                base.Invoke(new MethodInvoker(this.abz));
+                // throws; Invoke runs EnableDialButtons on the UI thread.
+                base.Invoke(new MethodInvoker(this.EnableDialButtons));
             }
         }
 
@@ -113,17 +113,17 @@ namespace BeldaNex
         /// <summary>
         /// 是否已登录代理服务器
         /// </summary>
-        private bool tn;
+        private bool isLogin;
 
         /// <summary>
         /// 获取代理列表时提交的数据
         /// </summary>
-        private string tt;
+        private string postData;
 
         /// <summary>
         /// 登录代理服务器
         /// </summary>
-        private void abb(object sender, EventArgs e)
+        private void Login(object sender, EventArgs e)
         {
             string user = this.textBoxX6.Text.Trim();
             string pwd = this.textBoxX5.Text;
@@ -148,7 +148,7 @@ namespace BeldaNex
                         this.ShowMessage(ipreturn.Error, true);
                         return;
                     }
-                    this.tn = true;
+                    this.isLogin = true;
                     ProxyConfig.UserName = user;
                     ProxyConfig.UserPwd = pwd;
                     this.BeginInvoke(new delegateSetLoginForm(this.SetLoginForm), new object[] { true });
@@ -201,22 +201,22 @@ namespace BeldaNex
         private void RefreshProxyPort()
         {
             this.refreshPortCount = 0;
-            this.abt();
+            this.ClickRefreshList();
         }
 
         /// <summary>
         /// 在代理服务器页显示消息
         /// </summary>
-        private sealed class r
+        private sealed class MessageState
         {
-            public MainForm acx;
+            public MainForm form;
             public bool isError;
             public string message;
 
-            public void acy()
+            public void Show()
             {
-                this.acx.labelX27.ForeColor = this.isError ? System.Drawing.Color.Red : System.Drawing.Color.Black;
-                this.acx.labelX27.Text = (this.isError && this.message == "") ? "请先登录" : this.message;
+                this.form.labelX27.ForeColor = this.isError ? System.Drawing.Color.Red : System.Drawing.Color.Black;
+                this.form.labelX27.Text = (this.isError && this.message == "") ? "请先登录" : this.message;
             }
         }
     }

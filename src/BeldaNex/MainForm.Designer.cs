@@ -12,7 +12,7 @@ namespace BeldaNex
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void OnProxyPoolSwitchChanged(object sender, System.EventArgs e)
         {
-            if (!this.tn)
+            if (!this.isLogin)
             {
                 this.switchButton5.Value = false;
                 this.ShowMessage(string.Empty, true);
@@ -66,7 +66,7 @@ namespace BeldaNex
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void RefreshProxyList(object sender, System.EventArgs e)
         {
-            if (!this.tn)
+            if (!this.isLogin)
             {
                 this.ShowMessage(string.Empty, true);
             }
@@ -82,11 +82,11 @@ namespace BeldaNex
                 this.buttonX9.Enabled = false;
 
                 //构造提交数据
-                this.tt = string.Format("batchCount={0}", this.integerInput2.Value);
+                this.postData = string.Format("batchCount={0}", this.integerInput2.Value);
                 //获得筛选代理的匿名等级
                 if (this.comboBoxEx1.SelectedIndex > 0)
                 {
-                    this.tt += string.Format("&secretLevel={0}", this.comboBoxEx1.SelectedIndex - 1);
+                    this.postData += string.Format("&secretLevel={0}", this.comboBoxEx1.SelectedIndex - 1);
                 }
 
                 //开启线程
@@ -159,7 +159,7 @@ namespace BeldaNex
             //代理API
             string url = "http://api.proxyservice.example/ip/accept2";
             int statusCode;
-            IPReturn ipreturn = this.PostService(url, this.tt, out statusCode);
+            IPReturn ipreturn = this.PostService(url, this.postData, out statusCode);
             
             //加载IP列表
             if (statusCode != 200)
@@ -266,22 +266,22 @@ namespace BeldaNex
             //加载后立刻登陆
             if (this.checkBoxX1.Checked)
             {
-                this.abb(null, null);
+                this.Login(null, null);
             }
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void ShowMessage(string message, bool isError = false)
         {
-            MainForm.r state = new MainForm.r();
-            state.acx = this;
+            MainForm.MessageState state = new MainForm.MessageState();
+            state.form = this;
             state.isError = isError;
             state.message = message;
             if (!base.IsHandleCreated)
             {
                 return;
             }
-            this.BeginInvoke(new System.Windows.Forms.MethodInvoker(state.acy));
+            this.BeginInvoke(new System.Windows.Forms.MethodInvoker(state.Show));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -742,7 +742,7 @@ namespace BeldaNex
             this.buttonX10.Location = new Point(580, 4);
             this.buttonX10.Size = new Size(70, 25);
             this.buttonX10.Text = "登录";
-            this.buttonX10.Click += new EventHandler(this.abb);
+            this.buttonX10.Click += new EventHandler(this.Login);
             this.buttonX8.Location = new Point(660, 4);
             this.buttonX8.Size = new Size(70, 25);
             this.buttonX8.Text = "充值";

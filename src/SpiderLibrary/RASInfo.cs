@@ -58,7 +58,7 @@ namespace SpiderLibrary
 		/// <summary>
 		/// 重新拨号 CONFIG.NetConnectName
 		/// </summary>
-		public static void ir()
+		public static void Redial()
 		{
 			Log("开始重新拨号...");
 			DisConnect();
