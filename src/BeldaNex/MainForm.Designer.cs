@@ -307,10 +307,10 @@ namespace BeldaNex
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void ToggleProxyInputs(object sender, System.EventArgs e)
         {
-            this.textBoxX2.Enabled = !this.checkMianmao.Checked;
-            this.numValidateTimeOut.Enabled = !this.checkMianmao.Checked;
-            this.numAutoReject.Enabled = !this.checkMianmao.Checked;
-            this.textBoxX3.Enabled = !this.checkMianmao.Checked;
+            this.textBoxX2.Enabled = !this.checkNoValidate.Checked;
+            this.numValidateTimeOut.Enabled = !this.checkNoValidate.Checked;
+            this.numAutoReject.Enabled = !this.checkNoValidate.Checked;
+            this.textBoxX3.Enabled = !this.checkNoValidate.Checked;
         }
 
         /// <summary>
@@ -381,7 +381,7 @@ namespace BeldaNex
             this.numValidateTimeOut = new IntegerInput();
             this.labelX29 = new LabelX();
             this.numAutoReject = new IntegerInput();
-            this.checkMianmao = new CheckBoxX();
+            this.checkNoValidate = new CheckBoxX();
             this.groupPanel3 = new GroupPanel();
             this.labelX7 = new LabelX();
             this.switchButton1 = new SwitchButton();
@@ -610,7 +610,7 @@ namespace BeldaNex
             this.groupPanel2.Controls.Add(this.numValidateTimeOut);
             this.groupPanel2.Controls.Add(this.labelX29);
             this.groupPanel2.Controls.Add(this.numAutoReject);
-            this.groupPanel2.Controls.Add(this.checkMianmao);
+            this.groupPanel2.Controls.Add(this.checkNoValidate);
             this.groupPanel2.Location = new Point(8, 44);
             this.groupPanel2.Size = new Size(750, 116);
             this.groupPanel2.Text = "代理验证";
@@ -636,10 +636,10 @@ namespace BeldaNex
             this.numAutoReject.Location = new Point(630, 34);
             this.numAutoReject.MinValue = 0;
             this.numAutoReject.Size = new Size(70, 21);
-            this.checkMianmao.Location = new Point(8, 62);
-            this.checkMianmao.Size = new Size(300, 23);
-            this.checkMianmao.Text = "免验证（新代理不验证，直接可用）";
-            this.checkMianmao.CheckedChanged += new EventHandler(this.ToggleProxyInputs);
+            this.checkNoValidate.Location = new Point(8, 62);
+            this.checkNoValidate.Size = new Size(300, 23);
+            this.checkNoValidate.Text = "免验证（新代理不验证，直接可用）";
+            this.checkNoValidate.CheckedChanged += new EventHandler(this.ToggleProxyInputs);
             this.groupPanel3.Controls.Add(this.labelX7);
             this.groupPanel3.Controls.Add(this.switchButton1);
             this.groupPanel3.Controls.Add(this.labelX10);
