@@ -64,67 +64,67 @@ namespace BeldaNex
         {
             this.InitializeComponent();
             this.dgvProxyUrls.BackgroundColor = System.Drawing.Color.White;
-            int num = 0;
+            int unnamed = 0;
             foreach (string current in CONFIG.SampleProxySite)
             {
                 // Config entries have the form "name#||#url#||#regex". RemoveEmptyEntries drops
                 // blank parts, so "a#||##||#r" splits into two parts and "r" is then read as the
                 // URL. Entries with zero parts or more than three are skipped.
-                string[] array = current.Split(new string[]
+                string[] parts = current.Split(new string[]
                 {
                     "#||#"
                 }, StringSplitOptions.RemoveEmptyEntries);
-                if (array.Length == 3)
+                if (parts.Length == 3)
                 {
                     DataGridViewRow dataGridViewRow = new DataGridViewRow();
                     dataGridViewRow.Cells.Add(new DataGridViewTextBoxCell
                     {
-                        Value = array[0]
+                        Value = parts[0]
                     });
                     dataGridViewRow.Cells.Add(new DataGridViewTextBoxCell
                     {
-                        Value = array[1]
+                        Value = parts[1]
                     });
                     dataGridViewRow.Cells.Add(new DataGridViewTextBoxCell
                     {
-                        Value = array[2]
+                        Value = parts[2]
                     });
                     this.dgvProxyUrls.Rows.Add(dataGridViewRow);
                 }
-                else if (array.Length == 2)
+                else if (parts.Length == 2)
                 {
-                    DataGridViewRow dataGridViewRow2 = new DataGridViewRow();
-                    dataGridViewRow2.Cells.Add(new DataGridViewTextBoxCell
+                    DataGridViewRow dataGridViewRow = new DataGridViewRow();
+                    dataGridViewRow.Cells.Add(new DataGridViewTextBoxCell
                     {
-                        Value = array[0]
+                        Value = parts[0]
                     });
-                    dataGridViewRow2.Cells.Add(new DataGridViewTextBoxCell
+                    dataGridViewRow.Cells.Add(new DataGridViewTextBoxCell
                     {
-                        Value = array[1]
+                        Value = parts[1]
                     });
-                    dataGridViewRow2.Cells.Add(new DataGridViewTextBoxCell
+                    dataGridViewRow.Cells.Add(new DataGridViewTextBoxCell
                     {
                         Value = @"(?<ip>((2[0-4]\d|25[0-5]|[01]?\d\d?)\.){3}(2[0-4]\d|25[0-5]|[01]?\d\d?))[: ：](?<port>\d+)"
                     });
-                    this.dgvProxyUrls.Rows.Add(dataGridViewRow2);
+                    this.dgvProxyUrls.Rows.Add(dataGridViewRow);
                 }
-                else if (array.Length == 1)
+                else if (parts.Length == 1)
                 {
-                    DataGridViewRow dataGridViewRow3 = new DataGridViewRow();
-                    dataGridViewRow3.Cells.Add(new DataGridViewTextBoxCell
+                    DataGridViewRow dataGridViewRow = new DataGridViewRow();
+                    dataGridViewRow.Cells.Add(new DataGridViewTextBoxCell
                     {
-                        Value = "未命名" + num.ToString()
+                        Value = "未命名" + unnamed.ToString()
                     });
-                    dataGridViewRow3.Cells.Add(new DataGridViewTextBoxCell
+                    dataGridViewRow.Cells.Add(new DataGridViewTextBoxCell
                     {
-                        Value = array[0]
+                        Value = parts[0]
                     });
-                    dataGridViewRow3.Cells.Add(new DataGridViewTextBoxCell
+                    dataGridViewRow.Cells.Add(new DataGridViewTextBoxCell
                     {
                         Value = @"(?<ip>((2[0-4]\d|25[0-5]|[01]?\d\d?)\.){3}(2[0-4]\d|25[0-5]|[01]?\d\d?))[: ：](?<port>\d+)"
                     });
-                    this.dgvProxyUrls.Rows.Add(dataGridViewRow3);
-                    num++;
+                    this.dgvProxyUrls.Rows.Add(dataGridViewRow);
+                    unnamed++;
                 }
             }
             this.cbAutoRefresh.Checked = CONFIG.AutoRefresh;
@@ -196,16 +196,16 @@ namespace BeldaNex
                     httpProc.Proc();
                     if (!string.IsNullOrEmpty(httpProc.ResHtml))
                     {
-                        foreach (ProxyModule.ProxyModel current2 in ImportProxy.GetProxys(httpProc.ResHtml, current.Value))
+                        foreach (ProxyModule.ProxyModel proxy in ImportProxy.GetProxys(httpProc.ResHtml, current.Value))
                         {
                             // Proxys is filled only by this worker thread, which starts after the
                             // Clear above. Entries from later pages that repeat an earlier one on
                             // type, IP, port, user and password are dropped. Domain is not
                             // compared, so the first occurrence's domain is the one kept.
-                            ProxyModule.ProxyModel proxyModel = this.Proxys.Find((ProxyModule.ProxyModel existing) => existing.Type == current2.Type && existing.IP == current2.IP && existing.Port == current2.Port && existing.UserName == current2.UserName && existing.PassWord == current2.PassWord);
+                            ProxyModule.ProxyModel proxyModel = this.Proxys.Find((ProxyModule.ProxyModel existing) => existing.Type == proxy.Type && existing.IP == proxy.IP && existing.Port == proxy.Port && existing.UserName == proxy.UserName && existing.PassWord == proxy.PassWord);
                             if (proxyModel == null)
                             {
-                                this.Proxys.Add(current2);
+                                this.Proxys.Add(proxy);
                             }
                         }
                     }
@@ -258,26 +258,26 @@ namespace BeldaNex
                     ProxyModule.ProxyModel pm = new ProxyModule.ProxyModel();
                     // A group name absent from the pattern yields an unsuccessful group whose
                     // Value is "", so optional fields become empty strings.
-                    string value = matchCollection[i].Groups["ip"].Value;
-                    string value2 = matchCollection[i].Groups["port"].Value;
-                    string value3 = matchCollection[i].Groups["user"].Value;
-                    string value4 = matchCollection[i].Groups["pwd"].Value;
-                    string value5 = matchCollection[i].Groups["domain"].Value;
+                    string ip = matchCollection[i].Groups["ip"].Value;
+                    string port = matchCollection[i].Groups["port"].Value;
+                    string user = matchCollection[i].Groups["user"].Value;
+                    string pwd = matchCollection[i].Groups["pwd"].Value;
+                    string domain = matchCollection[i].Groups["domain"].Value;
                     pm.isLVProxy = ProxyModule.ProxyFrom.api;
                     pm.Type = ProxyModule.ProxyType.HTTP;
                     // The string overload of Enum.TryParse is case-sensitive, so the text is
                     // upper-cased to match the enum names; "socks5" matches SOCKS5.
                     Enum.TryParse<ProxyModule.ProxyType>(matchCollection[i].Groups["type"].Value.ToUpper(), out pm.Type);
-                    pm.IP = value.Trim();
+                    pm.IP = ip.Trim();
                     // Matches whose port text fails IsInt are skipped before int.Parse is reached.
-                    if (!Lv.CheckInput.IsInt(value2))
+                    if (!Lv.CheckInput.IsInt(port))
                     {
                         continue;
                     }
-                    pm.Port = int.Parse(value2);
-                    pm.UserName = value3.Trim();
-                    pm.PassWord = value4.Trim();
-                    pm.Domain = value5.Trim();
+                    pm.Port = int.Parse(port);
+                    pm.UserName = user.Trim();
+                    pm.PassWord = pwd.Trim();
+                    pm.Domain = domain.Trim();
                     // This removes duplicates within one text using the same five fields as the
                     // web import; the first match wins.
                     ProxyModule.ProxyModel proxyModel = list.Find((ProxyModule.ProxyModel existing) => pm.Type == existing.Type && pm.IP == existing.IP && pm.Port == existing.Port && pm.UserName == existing.UserName && pm.PassWord == existing.PassWord);
@@ -288,9 +288,9 @@ namespace BeldaNex
                 }
                 return list;
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                MessageBox.Show(ex2.Message, "错误");
+                MessageBox.Show(ex.Message, "错误");
                 List<ProxyModule.ProxyModel> result = list;
                 return result;
             }
