@@ -249,8 +249,7 @@ namespace BeldaNex
                 catch (ArgumentException ex)
                 {
                     MessageBox.Show(ex.Message, "错误");
-                    List<ProxyModule.ProxyModel> result = list;
-                    return result;
+                    return list;
                 }
                 MatchCollection matchCollection = regex.Matches(strText);
                 for (int i = 0; i < matchCollection.Count; i++)
@@ -291,8 +290,7 @@ namespace BeldaNex
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message, "错误");
-                List<ProxyModule.ProxyModel> result = list;
-                return result;
+                return list;
             }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]

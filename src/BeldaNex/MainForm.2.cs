@@ -55,7 +55,6 @@ namespace BeldaNex
             // a result is skipped.
             if (_proxy.valiStatus == default(ValidataStatus))
             {
-                _proxy = item.Value;
                 _proxy.valiStatus = ValidataStatus.Validating;
                 FreshProxyStatus(_proxy);
                 // CONFIG.ValidateTimeOut is multiplied by 1000 before being passed to TryExecute,
@@ -63,7 +62,7 @@ namespace BeldaNex
                 if (!TryExecute(delegate ()
                 {
                     _proxy.Validate();
-                }, ((int)CONFIG.ValidateTimeOut * 1000)))
+                }, CONFIG.ValidateTimeOut * 1000))
                 {
                     // When TryExecute returns false, the proxy is marked Reject.
                     _proxy.valiStatus = ValidataStatus.Reject;

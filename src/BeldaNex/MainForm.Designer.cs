@@ -90,9 +90,7 @@ namespace BeldaNex
                 }
 
                 //开启线程
-                System.Threading.ThreadStart threadStart = new System.Threading.ThreadStart(this.FetchProxyListThread);
-                System.Threading.Thread thread = new System.Threading.Thread(threadStart);
-                thread.Start();
+                new System.Threading.Thread(this.FetchProxyListThread).Start();
             }
         }
 
@@ -128,7 +126,6 @@ namespace BeldaNex
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void VerifyProxies(System.Collections.Generic.List<ProxyModule.ProxyModel> proxies)
         {
-            MainForm.delegateRefreshLVProxy callback;
             if (proxies != null && proxies.Count > 0)
             {
                 foreach (ProxyModule.ProxyModel proxy in proxies)
@@ -142,8 +139,7 @@ namespace BeldaNex
                 this.buttonItem1.Tooltip = "取消验证";
                 this.mgr.StartAll();
             }
-            callback = new MainForm.delegateRefreshLVProxy(this.OnProxyListRefreshed);
-            base.BeginInvoke(callback, new object[]
+            base.BeginInvoke(new MainForm.delegateRefreshLVProxy(this.OnProxyListRefreshed), new object[]
             {
                 proxies
             });

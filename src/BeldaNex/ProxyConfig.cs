@@ -123,8 +123,7 @@ namespace BeldaNex
 					for (int i = 0; i < xmlElement.ChildNodes.Count; i++)
 					{
 						XmlElement xmlElement2 = (XmlElement)xmlElement.ChildNodes[i];
-						string name;
-						switch (name = xmlElement2.Name)
+						switch (xmlElement2.Name)
 						{
 						case "UserName":
 							ProxyConfig.UserName = xmlElement2.InnerText;
